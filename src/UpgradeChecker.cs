@@ -408,8 +408,7 @@ namespace UpgradeChecker
 
 
                 if (Type == UpgradeChecker.Upgrades.Total) {
-                    // The sum is right-aligned in 5 characters. Health 2 plus Speed 3 prints "
-                    // 5".
+                    // The sum is right-aligned in 5 characters: Health 2 plus Speed 3 prints "    5".
                     text += $" {total_value,5} ";
                 }
 
