@@ -58,11 +58,9 @@ namespace UnityEngine
 
     public class Transform : Component
     {
-        public Transform parent { get; private set; }
-
         public void SetParent(Transform parent)
         {
-            this.parent = parent;
+            // Nothing is laid out here, so the hierarchy is not kept.
         }
     }
 
